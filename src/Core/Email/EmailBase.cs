@@ -1,0 +1,8 @@
+using PELDEBEX.ServerCluster.Database;
+
+namespace PELDEBEX.ServerCluster.Email
+{
+    public class EmailBase : EntityDao<Email>
+    {
+    }
+}
