@@ -58,15 +58,15 @@ namespace PELDEBEX.ServerCluster.Email
             using (Dap.Access access = Dap.Access.NewAccess(Dap.Access.DefaultTransactionLevel))
             {
                 Dictionary<string, double> result = new Dictionary<string, double>();
-                string sqlEmailSent = string.Format(Q.BulkEmailMessageCountTemplate, FieldName.EmailSent);
+                string sqlEmailSent = string.Format(Q.GetBulkEmailStatusCount, FieldName.EmailSent);
                 int emailCount = Dap.EntityDao.Load<int>(access, sqlEmailSent);
-                string sqlEmailBounced = string.Format(Q.BulkEmailMessageCountTemplate, FieldName.EmailBounced);
+                string sqlEmailBounced = string.Format(Q.GetBulkEmailStatusCount, FieldName.EmailBounced);
                 int bouncedCount = Dap.EntityDao.Load<int>(access, sqlEmailBounced);
-                string sqlEmailOptOut = string.Format(Q.BulkEmailMessageCountTemplate, FieldName.EmailOptOut);
+                string sqlEmailOptOut = string.Format(Q.GetBulkEmailStatusCount, FieldName.EmailOptOut);
                 int optOutCount = Dap.EntityDao.Load<int>(access, sqlEmailOptOut);
-                string sqlEmailReplied = string.Format(Q.BulkEmailMessageCountTemplate, FieldName.EmailReplied);
+                string sqlEmailReplied = string.Format(Q.GetBulkEmailStatusCount, FieldName.EmailReplied);
                 int repliedCount = Dap.EntityDao.Load<int>(access, sqlEmailReplied);
-                string sqlEmailTotal = string.Format(Q.BulkEmailMessageCountTemplate, "Total");
+                string sqlEmailTotal = string.Format(Q.GetBulkEmailStatusCount, "1 = 1");
                 int totalCount = Dap.EntityDao.Load<int>(access, sqlEmailTotal);
                 result.Add("TotalSent", emailCount);
                 result.Add("TotalBounced", bouncedCount);
@@ -85,15 +85,15 @@ namespace PELDEBEX.ServerCluster.Email
                 parms.Add(DataFieldName.BulkEmailId, bulkEmailId);
 
                 Dictionary<string, double> result = new Dictionary<string, double>();
-                string sqlEmailSent = string.Format(Q.BulkEmailStatusCountsTemplate, FieldName.EmailSent);
+                string sqlEmailSent = string.Format(Q.GetBulkEmailStatusCountId, FieldName.EmailSent);
                 int emailCount = Dap.EntityDao.Load<int>(access, sqlEmailSent, parms);
-                string sqlEmailBounced = string.Format(Q.BulkEmailStatusCountsTemplate, FieldName.EmailBounced);
+                string sqlEmailBounced = string.Format(Q.GetBulkEmailStatusCountId, FieldName.EmailBounced);
                 int bouncedCount = Dap.EntityDao.Load<int>(access, sqlEmailBounced, parms);
-                string sqlEmailOptOut = string.Format(Q.BulkEmailStatusCountsTemplate, FieldName.EmailOptOut);
+                string sqlEmailOptOut = string.Format(Q.GetBulkEmailStatusCountId, FieldName.EmailOptOut);
                 int optOutCount = Dap.EntityDao.Load<int>(access, sqlEmailOptOut, parms);
-                string sqlEmailReplied = string.Format(Q.BulkEmailStatusCountsTemplate, FieldName.EmailReplied);
+                string sqlEmailReplied = string.Format(Q.GetBulkEmailStatusCountId, FieldName.EmailReplied);
                 int repliedCount = Dap.EntityDao.Load<int>(access, sqlEmailReplied, parms);
-                string sqlEmailTotal = string.Format(Q.BulkEmailStatusCountsTemplate, "Total");
+                string sqlEmailTotal = string.Format(Q.GetBulkEmailStatusCountId, "1 = 1");
                 int totalCount = Dap.EntityDao.Load<int>(access, sqlEmailTotal, parms);
                 result.Add("TotalSent", emailCount);
                 result.Add("TotalBounced", bouncedCount);

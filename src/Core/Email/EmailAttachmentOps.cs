@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Dap = PELDEBEX.ServerCluster.Database;
-using Q = PELDEBEX.ServerCluster.Email.Queries.EmailAttachments;
+using Q = PELDEBEX.ServerCluster.Email.Queries.EmailAttachment;
 
 namespace PELDEBEX.ServerCluster.Email
 {
@@ -11,7 +11,7 @@ namespace PELDEBEX.ServerCluster.Email
         {
             Dap.Parameters parms = new Dap.Parameters();
             parms.Add(DataFieldName.EmailId, emailId);
-            return Dap.EntityDao<EmailAttachment>.LoadAll(access, Q.EmailAttachmentsFromEmailIdQuery, parms);
+            return Dap.EntityDao<EmailAttachment>.LoadAll(access, Q.LoadByEmailId, parms);
         }
     }
 }

@@ -20,7 +20,7 @@ namespace PELDEBEX.ServerCluster.Email
         {
             Parameters parameters = new Parameters();
             parameters.Add("userid", userId);
-            return EntityDao.LoadAll<OutlookSyncExclusion>(access,"email_sync_outlook_exclusion_load_all", parameters, 120);
+            return EntityDao.LoadAll<OutlookSyncExclusion>(access,Queries.EmailSyncOutlookExclusions.LoadAllQuery, parameters, 120);
         }
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace PELDEBEX.ServerCluster.Email
                 Parameters parameters = new Parameters();
                 parameters.Add("userid", userId);
                 parameters.Add("entityid", exclusion.EntityId);
-                EmailSyncOutlookExclusion exd = EntityDao.Load<EmailSyncOutlookExclusion>(access, "email_sync_outlook_exclusion_load_by_id", parameters, 30);
+                EmailSyncOutlookExclusion exd = EntityDao.Load<EmailSyncOutlookExclusion>(access, Queries.EmailSyncOutlookExclusions.LoadbyUserIdAndEntityId, parameters, 30);
 
                 if(exd != null)
                 {

@@ -44,7 +44,7 @@ namespace PELDEBEX.ServerCluster.Email
             parameters.Add("p_userId", userId);
             parameters.Add("p_timestamp", timestamp);
 
-            return EntityDao.LoadAll<EmailUser>(access, Queries.Email.RecentEmailsQuery, parameters, 120);
+            return EntityDao.LoadAll<EmailUser>(access, Queries.Email.LoadAllEmailByUserQuery, parameters, 120);
         }
 
         public static IList<Email> ReadAll(Access access, Entity entity, Entity parentEntity, EntityLevel level, ItemDirection direction, DateTime startTime, DateTime endTime, Guid userId, bool showOwnedEmailOnly)
@@ -58,8 +58,8 @@ namespace PELDEBEX.ServerCluster.Email
             parameters.Add("p_entityType", entity.EntityType.ToString());
             parameters.Add("p_entityId", entity.Id);
             parameters.Add("p_emailDirection", direction.ToString());
-            parameters.Add("p_dateStart", startTime);
-            parameters.Add("p_dateEnd", endTime);
+            parameters.Add("p_startTime", startTime);
+            parameters.Add("p_endTime", endTime);
             parameters.Add("p_userId", userId);
 
             var linksQuery = string.Empty;
@@ -69,26 +69,26 @@ namespace PELDEBEX.ServerCluster.Email
             if (entity.EntityType == EntityType.Custom)
             {
                 var _ownedEmails = showOwnedEmailOnly ? string.Format(Queries.Email.OwnedEmails, Guid.Empty) : string.Empty;
-                query = string.Format(Queries.Email.CustomEmails, _ownedEmails);
+                query = string.Format(Queries.Email.EmailsFromEntityQuery, _ownedEmails);
             }
             else if (parentEntity != null && parentEntity.EntityType == EntityType.Custom)
             {
-                parameters.Add("p_parentEntityType", parentEntity.EntityType.ToString());
-                parameters.Add("p_parentEntityId", parentEntity.Id);
+                parameters.Add("p_parentType", parentEntity.EntityType.ToString());
+                parameters.Add("p_parentId", parentEntity.Id);
 
                 var additionalQuery = direction == ItemDirection.Both ? string.Empty : Queries.Email.NeedJoinEmailRelation;
                 additionalQuery += showOwnedEmailOnly ? string.Format(Queries.Email.OwnedEmails, Guid.Empty) : string.Empty;
 
-                query = string.Format(Queries.Email.EmailsOfCustomRelatedEntity, additionalQuery);
+                query = string.Format(Queries.Email.EmailsFromEntityParentProjectQuery, additionalQuery);
 
-                linksQuery = Queries.Email.UnionAllCustomRelatedEntityLink;
+                linksQuery = Queries.Email.ItemRelationsFromEntityParentProjectQuery;
             }
             else if (entity.EntityType == EntityType.Team && level == EntityLevel.Self)
             {
                 var additionalQuery = direction == ItemDirection.Both ? string.Empty : Queries.Email.NeedJoinEmailRelation;
                 additionalQuery += showOwnedEmailOnly ? string.Format(Queries.Email.OwnedEmails, Guid.Empty) : string.Empty;
-                query = string.Format(Queries.Email.TeamMailsWithCustomRelatedEntityLink, additionalQuery);
-                linksQuery = Queries.Email.UnionAllTeamRelatedEntityLink;
+                query = string.Format(Queries.Email.EmailsFromEntityQuery, additionalQuery);
+                linksQuery = Queries.Email.ItemRelationsFromEntityQuery;
             }
             else if (entity.EntityType == EntityType.EmailAddress)
             {
@@ -99,8 +99,8 @@ namespace PELDEBEX.ServerCluster.Email
             {
                 var _ownedEmails = direction == ItemDirection.Both ? string.Empty : Queries.Email.NeedJoinEmailRelation;
                 _ownedEmails += showOwnedEmailOnly ? string.Format(Queries.Email.OwnedEmails, Guid.Empty) : string.Empty;
-                query = string.Format(Queries.Email.CustomEmails, _ownedEmails);
-                linksQuery = Queries.Email.UnionAllCommonRelatedEntityLink;
+                query = string.Format(Queries.Email.EmailsFromEntityQuery, _ownedEmails);
+                linksQuery = Queries.Email.ItemRelationsFromEntityQuery;
             }
 
             if (showOwnedEmailOnly)
@@ -156,7 +156,7 @@ namespace PELDEBEX.ServerCluster.Email
             parameters.Add("p_userId", userId);
             parameters.Add("p_sentOnAfter", sentOnAfter);
 
-            var dbEmails = EntityDao.LoadAll<UnrepliedEmail>(access, Queries.Email.ReadUnreplied, parameters, 120);
+            var dbEmails = EntityDao.LoadAll<UnrepliedEmail>(access, Queries.Email.LoadAllUnrepliedEmailByUserQuery, parameters, 120);
             ISet<Guid> unreplied = new HashSet<Guid>();
 
             // team
@@ -349,7 +349,7 @@ namespace PELDEBEX.ServerCluster.Email
             var query = Queries.Email.UpdateIndexField;
 
             var parameters = new Parameters();
-            parameters.Add("p_emailId", id);
+            parameters.Add("p_itemId", id);
             parameters.Add("p_field", DBIndexUpdateMethod.DoneAll.ToString());
             access.ExecuteCommand(query, parameters);
         }
@@ -390,7 +390,7 @@ namespace PELDEBEX.ServerCluster.Email
             parameters.Add("p_userId", userId);
             parameters.Add("p_emailAddress", emailAddress);
 
-            return EntityDao.LoadAll<EmailUser>(access, Queries.Email.RecentUnknownEmailByAddress, parameters, 120);
+            return EntityDao.LoadAll<EmailUser>(access, Queries.Email.ReadAllUnknownByEmailAddressQuery, parameters, 120);
         }
 
         public static Guid GetOwnerId(Access access, Guid itemId)

@@ -20,7 +20,7 @@ namespace PELDEBEX.ServerCluster.Email
         {
             Parameters parameters = new Parameters();
             parameters.Add("userid", userId);
-            return EntityDao.LoadAll<ObjectSyncExclusion>(access,"email_sync_exclusion_load_all", parameters, 120);
+            return EntityDao.LoadAll<ObjectSyncExclusion>(access,Queries.EmailSyncExclusions.LoadAllQuery, parameters, 120);
         }
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace PELDEBEX.ServerCluster.Email
                 Parameters parameters = new Parameters();
                 parameters.Add("userid", userId);
                 parameters.Add("entityid", exclusion.EntityId);
-                EmailSyncExclusion exd = EntityDao.Load<EmailSyncExclusion>(access, "email_sync_exclusion_load_by_id", parameters, 30);
+                EmailSyncExclusion exd = EntityDao.Load<EmailSyncExclusion>(access, Queries.EmailSyncExclusions.LoadbyUserIdAndEntityId, parameters, 30);
 
                 if(exd != null)
                 {

@@ -1,5 +1,3 @@
-using PELDEBEX.ServerCluster.Utils;
-
 namespace PELDEBEX.ServerCluster.Email
 {
     public class Queries
@@ -37,7 +35,7 @@ namespace PELDEBEX.ServerCluster.Email
                 ";
 
 			public static readonly string ReadAllByEmailIdQuery =
-                "SELECT * FROM Email WHERE Id=@emailId";
+                "SELECT * FROM ItemNew WHERE ItemId=@itemId AND ItemType=@itemType";
 
 			public const string EmailsFromEntityQuery = @"
                 SELECT DISTINCT E.*
@@ -180,7 +178,7 @@ namespace PELDEBEX.ServerCluster.Email
 				"SELECT Id FROM Email WHERE Email.MessageId=@messageId";
 
 			public static readonly string EmailsFromBinaryFileIdQuery =
-				@"SELECT * FROM Email
+				@"SELECT Email.* FROM Email
                     INNER JOIN EmailAttachment on Email.Id=EmailAttachment.EmailId
                     WHERE EmailAttachment.BinaryFileId=@binaryFileId  AND Email.IsRemoved=0  AND EmailAttachment.IsRemoved = 0 ";
 
@@ -222,11 +220,11 @@ namespace PELDEBEX.ServerCluster.Email
                         WHERE ItR.IsRemoved = 0 AND ItR.LeftType = 'Project' AND ItR.RightID = E.Id 
                         FOR XML PATH ('EmailProjectMappings'), root ('ProjectMapping'))
                         FROM Email E INNER Join ItemNew I ON E.Id = I.ItemId
-						WHERE ReIndexRequired = 1 AND I.UserId = @userId {0}";
+						WHERE ReIndexRequired = 1";
             
             public static string UpdateIndexField = "UPDATE ItemNew SET IndexField=0 WHERE ItemType='Email' AND ItemId=@itemId";
             
-            public static string SetReIndexFlag = "UPDATE Email SET ReIndexRequired=@Value WHERE Id=@itemId";
+            public static string SetReIndexFlag = "UPDATE Email SET ReIndexRequired=1 WHERE Id=@itemId";
             
             public static string GetAllRequireIndexEmailIdsQuery =
                 @"Select Id from Email Where ReIndexRequired = 1";
@@ -344,7 +342,7 @@ namespace PELDEBEX.ServerCluster.Email
                         Where ComEntity.ChildType='Email' And E.Id=Com.RightId 
                         for xml path('EmailCompanyRelation'),root('CompanyRelation'))
 	                    FROM Email E INNER Join ItemNew I ON E.Id = I.ItemId 
-	                    WHERE UserId = @userId AND ItemType = 'Email' AND {0}
+	                    WHERE UserId = @userId AND ItemType = 'Email' AND I.Direction = @itemDirection AND I.IsKnown = @isKnown
 	                    AND E.Id NOT IN (  SELECT B.EmailId EMAILID FROM (SELECT A.EmailId, RANK() OVER (ORDER BY A.SentOn ASC) AS RANK
                         FROM (
                         SELECT DISTINCT Eml.Id EmailId, Eml.SentOn FROM
@@ -354,6 +352,16 @@ namespace PELDEBEX.ServerCluster.Email
                         WHERE IR.RightType ='Email' And IR.LeftType = 'User' 
                         And IR.Type='BulkEmail' AND Ir.IsRemoved=0 AND Eml.IsRemoved=0) as A) As B) ) AS Emails
 	                    ORDER BY Emails.SentOn DESC";
+
+            public const string NeedJoinEmailRelation = " AND IR.Direction=@emailDirection";
+
+            public const string OwnedEmails = @"
+                      AND E.Id IN (SELECT ItemId FROM ItemNew WHERE UserId=@userId AND ItemType='Email' AND IsRemoved=0)";
+
+            public const string OwnedEmailLinks = "{0}" + OwnedEmails;
+
+            public static readonly string UnknownEmailsOfEmailAddress = EmailsFromEntityQuery.Replace("{0}", @"{0}
+                      AND E.Id IN (SELECT ItemId FROM ItemNew WHERE UserId=@userId AND ItemType='Email' AND IsKnown=0 AND IsRemoved=0)");
 		}
 
         public class EmailAttachment
@@ -413,18 +421,16 @@ namespace PELDEBEX.ServerCluster.Email
         {
 			public static string BulkEmailsByUserIdQuery =
                 @"SELECT * FROM (SELECT * FROM BulkEmail WHERE OwnerId = @ownerId 
-                {0} ) as B ORDER BY B.Id OFFSET @Skip ROWS FETCH NEXT @Take ROWS ONLY";
+                ) as B ORDER BY B.Id";
 
 			public static string BulkEmailLongFromCategoryIdsQuery =
-                @"SELECT BE1.*
+                @"SELECT DISTINCT BE1.*
 
 						FROM BulkEmail as BE1
                         LEFT JOIN ItemTag as IT1 ON BE1.id = IT1.ItemId
 
-                        WHERE  BE1.OwnerId = @userId  
+                        WHERE  IT1.TagId in ({0})
                         AND IT1.TagId in ( select TagId from ItemTag IT2 where IT2.ItemID = BE1.Id and IT2.ItemType = 'BulkEmail')
-                        {0}
-                        group by BE1.Id    
                     ";
 
 			public static string BulkEmailLongFromBulkEmailId =
@@ -432,10 +438,10 @@ namespace PELDEBEX.ServerCluster.Email
 						FROM BulkEmail as BE
                         LEFT JOIN BulkEmailSent as BES ON BE.Id = BES.BulkEmailId 
                         LEFT JOIN BulkEmailTask BT ON BES.TaskId = BT.TaskId
-                        WHERE be.Id=@bulkEmailId {0}";
+                        WHERE be.Id=@bulkEmailId";
 
 			public static string GetBulkEmailMessageCount =
-                  @"SELECT COUNT(*) FROM BulkEmailSent WHERE {0} and BulkEmailId= @bulkEmailId";
+                  @"SELECT COUNT(*) FROM BulkEmailSent WHERE BulkEmailId= @bulkEmailId";
 			
             public const string GetBulkEmailStatusCount = "SELECT COUNT(*) FROM BulkEmailSent WHERE {0}";
 
@@ -467,19 +473,19 @@ namespace PELDEBEX.ServerCluster.Email
 
                     FROM [dbo].[BulkEmailSent] as BES
                     INNER JOIN [dbo].[BulkEmail] as BEC ON BES.BulkEmailId = BEC.Id
-                    LEFT JOIN User U on U.Id = @userId
-                    LEFT JOIN OrganizationAddress OA on OA.OrganizationId = @userOrgId
+                    LEFT JOIN [User] U on U.Id = BEC.OwnerId
+                    LEFT JOIN OrganizationAddress OA on OA.OrganizationId = BEC.OrganizationId
                     WHERE ReIndexRequired = 1 AND BEC.ApprovalStatus = 'Approved' AND BEC.SubType = 'BulkEmail'";
 
             public static string UpdateIndexField = "UPDATE BulkEmailSent SET IndexField=0 WHERE Id=@itemId";
             
-            public static string SetReIndexFlag = "UPDATE BulkEmailSent SET ReIndexRequired=@Value WHERE Id=@itemId";
+            public static string SetReIndexFlag = "UPDATE BulkEmailSent SET ReIndexRequired=1 WHERE Id=@itemId";
 
 			public static string BulkEmailSentFromBulkEmailIdQuery =
 				@"SELECT * FROM BulkEmailSent WHERE BulkEmailId=@bulkEmailId";
 			
             public static string GetAllRequireIndexBulkEmailSentIdsQuery =
-                @"Select Id from BulkEmailSent BS
+                @"Select BS.Id from BulkEmailSent BS
                 Left Join BulkEmailTask T
                 On BS.TaskId = T.TaskId
                 Left Join Task T1

@@ -1,0 +1,6 @@
+namespace PELDEBEX.ServerCluster.Common
+{
+    public class OutlookSyncExclusion : ObjectSyncExclusion
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace PELDEBEX.ServerCluster.Email
+{
+    public class BulkEmailLong : BulkEmail
+    {
+    }
+}

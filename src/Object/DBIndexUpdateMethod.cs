@@ -1,0 +1,10 @@
+namespace PELDEBEX.ServerCluster.Object
+{
+    public enum DBIndexUpdateMethod
+    {
+        Modify,
+        Updating,
+        Done,
+        DoneAll
+    }
+}

@@ -1,0 +1,14 @@
+namespace PELDEBEX.ServerCluster.Object
+{
+    public enum EntityType
+    {
+        Contact,
+        Lead,
+        Company,
+        Project,
+        User,
+        Team,
+        Custom,
+        EmailAddress
+    }
+}

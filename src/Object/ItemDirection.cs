@@ -1,0 +1,9 @@
+namespace PELDEBEX.ServerCluster.Object
+{
+    public enum ItemDirection
+    {
+        Send,
+        Receive,
+        Both
+    }
+}
