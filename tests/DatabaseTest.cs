@@ -12,15 +12,25 @@ namespace PELDEBEX.ServerCluster.Email.Tests
     /// <summary>
     /// Gives each test a fresh stand-in database with the schema.
     /// </summary>
-    public abstract class DatabaseTest
+    public abstract class DatabaseTest : IDisposable
     {
+        private readonly string file = $"peldebex-test-{Guid.NewGuid()}.db";
+
         protected DatabaseTest()
         {
             Access.ProviderFactory = SqlServerStandIn.Instance;
-            Access.ConnectionString = "Data Source=" + Path.Combine(Path.GetTempPath(), $"peldebex-test-{Guid.NewGuid()}.db");
+            Access.ConnectionString = "Data Source=" + Path.Combine(Path.GetTempPath(), file);
             using (var access = Access.NewAccess(Access.DefaultTransactionLevel))
             {
                 access.ExecuteCommand(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Database", "Schema.sql")), null);
+            }
+        }
+
+        public virtual void Dispose()
+        {
+            foreach (var path in Directory.GetFiles(Path.GetTempPath(), file + "*"))
+            {
+                File.Delete(path);
             }
         }
 

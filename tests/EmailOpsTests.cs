@@ -8,7 +8,7 @@ using Xunit;
 
 namespace PELDEBEX.ServerCluster.Email.Tests
 {
-    public class EmailOpsTests : DatabaseTest, IDisposable
+    public class EmailOpsTests : DatabaseTest
     {
         private readonly Access access;
 
@@ -21,9 +21,10 @@ namespace PELDEBEX.ServerCluster.Email.Tests
             access = Access.NewAccess(Access.DefaultTransactionLevel);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             access.Dispose();
+            base.Dispose();
         }
 
         private static ItemRelation Link(EntityType type, Guid id, ItemDirection direction, string relationType = "Email")

@@ -49,7 +49,7 @@ namespace PELDEBEX.ServerCluster.Database
             connection.Execute(sql, parameters, transaction, seconds);
         }
 
-        public IList<T> Select<T>(string sql, Parameters parameters, int seconds)
+        internal IList<T> Select<T>(string sql, Parameters parameters, int seconds)
         {
             return connection.Query<T>(sql, parameters, transaction, commandTimeout: seconds).ToList();
         }
