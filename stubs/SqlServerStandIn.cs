@@ -31,7 +31,7 @@ namespace PELDEBEX.ServerCluster.Stubs
             return new Connection();
         }
 
-        public static string Translate(string sql)
+        private static string Translate(string sql)
         {
             sql = sql.Replace("[dbo].", string.Empty);
             sql = Regex.Replace(sql, @"NVARCHAR\s*\(\s*(\d+|MAX)\s*\)", "NVARCHAR COLLATE NOCASE", RegexOptions.IgnoreCase);
