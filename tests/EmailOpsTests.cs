@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.Common;
 using System.Linq;
 using PELDEBEX.ServerCluster.Database;
 using PELDEBEX.ServerCluster.Object;
@@ -92,6 +93,27 @@ namespace PELDEBEX.ServerCluster.Email.Tests
             var itemNew = Assert.Single(EmailOps.ReadAllByEmailId(access, email.Id));
             Assert.True(itemNew.IsKnown);
             Assert.True(itemNew.IsRead);
+        }
+
+        [Fact]
+        public void AnInsertThatFailsPartWayStoresNothing()
+        {
+            var attachment = new EmailAttachment { FileName = "a.pdf" };
+            Assert.ThrowsAny<DbException>(() =>
+            {
+                using (var failing = Access.NewAccess(Access.DefaultTransactionLevel))
+                {
+                    EmailOps.Insert(failing, new EmailLong
+                    {
+                        Email = new Email { MessageId = "<j1@example.com>", SentOn = Day(1) },
+                        ItemRelations = new[] { Link(EntityType.Contact, contactId, ItemDirection.Receive) },
+                        ItemNews = new[] { New(ItemDirection.Receive, true) },
+                        Attachments = new[] { attachment, attachment },
+                    });
+                }
+            });
+
+            Assert.False(EmailOps.IsMessageIdExists(access, "<j1@example.com>"));
         }
 
         [Fact]

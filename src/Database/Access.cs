@@ -9,7 +9,7 @@ using Microsoft.Data.SqlClient;
 namespace PELDEBEX.ServerCluster.Database
 {
     /// <summary>
-    /// A connection to the database with one transaction, committed when disposed.
+    /// A connection to the database with one transaction, committed when disposed, or rolled back if one of its commands failed.
     /// </summary>
     public class Access : IDisposable
     {
@@ -31,6 +31,8 @@ namespace PELDEBEX.ServerCluster.Database
 
         private Parameters queryParameters;
 
+        private bool failed;
+
         private Access(IsolationLevel level)
         {
             connection = ProviderFactory.CreateConnection();
@@ -46,12 +48,28 @@ namespace PELDEBEX.ServerCluster.Database
 
         public void ExecuteCommand(string sql, Parameters parameters, int seconds = DefaultCommandTimeoutSeconds)
         {
-            connection.Execute(sql, parameters, transaction, seconds);
+            try
+            {
+                connection.Execute(sql, parameters, transaction, seconds);
+            }
+            catch
+            {
+                failed = true;
+                throw;
+            }
         }
 
         internal IList<T> Select<T>(string sql, Parameters parameters, int seconds)
         {
-            return connection.Query<T>(sql, parameters, transaction, commandTimeout: seconds).ToList();
+            try
+            {
+                return connection.Query<T>(sql, parameters, transaction, commandTimeout: seconds).ToList();
+            }
+            catch
+            {
+                failed = true;
+                throw;
+            }
         }
 
         public void Query(string sql, Parameters parameters, int outOfRangeCacheMinutes)
@@ -69,7 +87,15 @@ namespace PELDEBEX.ServerCluster.Database
 
         public void Dispose()
         {
-            transaction.Commit();
+            if (failed)
+            {
+                transaction.Rollback();
+            }
+            else
+            {
+                transaction.Commit();
+            }
+
             connection.Dispose();
         }
     }
