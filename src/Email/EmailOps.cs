@@ -16,15 +16,13 @@ namespace PELDEBEX.ServerCluster.Email
 
         public static EmailLong Read(Access access, Guid emailId)
         {
-            var item = new EmailLong
+            return new EmailLong
             {
                 Email = EntityDao<Email>.Read(access, emailId),
                 ItemRelations = ItemRelationOps.LoadAll(access, ItemType.Email, emailId),
                 ItemNews = ReadAllByEmailId(access, emailId),
                 Attachments = EmailAttachmentOps.LoadAllByEmailId(access, emailId),
             };
-
-            return item;
         }
 
         public static IList<EmailUser> ReadRecent(Access access, Guid userId, ItemDirection itemDirection, bool isKnown, int top)
@@ -68,8 +66,8 @@ namespace PELDEBEX.ServerCluster.Email
             string query;
             if (entity.EntityType == EntityType.Custom)
             {
-                var _ownedEmails = showOwnedEmailOnly ? string.Format(Queries.Email.OwnedEmails, Guid.Empty) : string.Empty;
-                query = string.Format(Queries.Email.EmailsFromEntityQuery, _ownedEmails);
+                var ownedEmails = showOwnedEmailOnly ? string.Format(Queries.Email.OwnedEmails, Guid.Empty) : string.Empty;
+                query = string.Format(Queries.Email.EmailsFromEntityQuery, ownedEmails);
             }
             else if (parentEntity != null && parentEntity.EntityType == EntityType.Custom)
             {
@@ -97,9 +95,9 @@ namespace PELDEBEX.ServerCluster.Email
             }
             else
             {
-                var _ownedEmails = direction == ItemDirection.Both ? string.Empty : Queries.Email.NeedJoinEmailRelation;
-                _ownedEmails += showOwnedEmailOnly ? string.Format(Queries.Email.OwnedEmails, Guid.Empty) : string.Empty;
-                query = string.Format(Queries.Email.EmailsFromEntityQuery, _ownedEmails);
+                var additionalQuery = direction == ItemDirection.Both ? string.Empty : Queries.Email.NeedJoinEmailRelation;
+                additionalQuery += showOwnedEmailOnly ? string.Format(Queries.Email.OwnedEmails, Guid.Empty) : string.Empty;
+                query = string.Format(Queries.Email.EmailsFromEntityQuery, additionalQuery);
                 linksQuery = Queries.Email.ItemRelationsFromEntityQuery;
             }
 
@@ -113,7 +111,7 @@ namespace PELDEBEX.ServerCluster.Email
             if (top > 0)
             {
                 access.Query(query, parameters, outOfRangeCacheMinutes: 120);
-                emailList = access.LoadList<Email>(true, 0, top, out var totalMatch);
+                emailList = access.LoadList<Email>(true, 0, top, out _);
             }
             else
             {
@@ -323,14 +321,12 @@ namespace PELDEBEX.ServerCluster.Email
                 return null;
             }
 
-            var emailLong = new EmailLong
+            return new EmailLong
             {
                 Email = emails[0],
                 ItemRelations = ItemRelationOps.LoadAll(access, ItemType.Email, emails[0].Id),
                 ItemNews = ReadAllByEmailId(access, emails[0].Id),
             };
-
-            return emailLong;
         }
 
         public static Email ReadEmailByBinaryFileId(Access access, Guid binaryFileId)
@@ -339,9 +335,7 @@ namespace PELDEBEX.ServerCluster.Email
             var query = Queries.Email.EmailsFromBinaryFileIdQuery;
             parameters.Add("p_binaryFileId", binaryFileId);
 
-            var emailItem = EntityDao<Email>.Load(access, query, parameters);
-
-            return emailItem;
+            return EntityDao<Email>.Load(access, query, parameters);
         }
 
         public static void UpdateIndexField(Access access, Guid id)
