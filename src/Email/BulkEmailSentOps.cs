@@ -4,11 +4,10 @@ using Dap = PELDEBEX.ServerCluster.Database;
 using PELDEBEX.Utils.Common;
 using Q = PELDEBEX.ServerCluster.Email.Queries.BulkEmailSents;
 using Ob = PELDEBEX.ServerCluster.Object;
-using IBulkEmailSent = PELDEBEX.ServerCluster.Email.IBulkEmailSentOps;
 
 namespace PELDEBEX.ServerCluster.Email
 {
-    public class BulkEmailSentOps : IBulkEmailSent
+    public class BulkEmailSentOps : IBulkEmailSentOps
     {
         public Guid Save(BulkEmailSent bulkEmailSent)
         {

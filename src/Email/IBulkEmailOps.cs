@@ -8,7 +8,7 @@ public interface IBulkEmailOps
 {
     Guid Save(BulkEmail bulkEmail);
     IList<BulkEmailLong> LoadAllByUserId(Guid userId);
-    IList<BulkEmailLong> LoadAllByCategoryIds(IList<Guid> categoryId);
+    IList<BulkEmailLong> LoadAllByCategoryIds(IList<Guid> categoryIds);
     IList<BulkEmail> LoadAll();
     int GetBulkEmailMessageCount(Guid bulkEmailId);
     IDictionary<string, double> GetBulkEmailStatusSummary();
