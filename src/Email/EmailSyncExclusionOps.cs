@@ -36,7 +36,7 @@ namespace PELDEBEX.ServerCluster.Email
                 Parameters parameters = new Parameters();
                 parameters.Add("userid", userId);
                 parameters.Add("entityid", exclusion.EntityId);
-                EmailSyncExclusion exd = EntityDao.Load<EmailSyncExclusion>(access, Queries.EmailSyncExclusions.LoadbyUserIdAndEntityId, parameters, 30);
+                EmailSyncExclusion exd = EntityDao.Load<EmailSyncExclusion>(access, Queries.EmailSyncExclusions.LoadbyUserIdAndEntityId, parameters, Access.DefaultCommandTimeoutSeconds);
 
                 if(exd != null)
                 {

@@ -36,7 +36,7 @@ namespace PELDEBEX.ServerCluster.Email
                 Parameters parameters = new Parameters();
                 parameters.Add("userid", userId);
                 parameters.Add("entityid", exclusion.EntityId);
-                EmailSyncOutlookExclusion exd = EntityDao.Load<EmailSyncOutlookExclusion>(access, Queries.EmailSyncOutlookExclusions.LoadbyUserIdAndEntityId, parameters, 30);
+                EmailSyncOutlookExclusion exd = EntityDao.Load<EmailSyncOutlookExclusion>(access, Queries.EmailSyncOutlookExclusions.LoadbyUserIdAndEntityId, parameters, Access.DefaultCommandTimeoutSeconds);
 
                 if(exd != null)
                 {
