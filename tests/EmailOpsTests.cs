@@ -60,21 +60,21 @@ namespace PELDEBEX.ServerCluster.Email.Tests
             var binaryFileId = Guid.NewGuid();
             var emailId = EmailOps.Insert(access, new EmailLong
             {
-                Email = new Email { MessageId = "<j1@example.com>", SentOn = Day(1), Subject = "J1" },
+                Email = new Email { MessageId = "<first@example.com>", SentOn = Day(1), Subject = "Hello" },
                 ItemRelations = new[] { Link(EntityType.Contact, contactId, ItemDirection.Receive) },
                 ItemNews = new[] { New(ItemDirection.Receive, false) },
                 Attachments = new[] { new EmailAttachment { FileName = "a.pdf", BinaryFileId = binaryFileId } },
             });
 
             var read = EmailOps.Read(access, emailId);
-            Assert.Equal("J1", read.Email.Subject);
+            Assert.Equal("Hello", read.Email.Subject);
             Assert.Equal(contactId, Assert.Single(read.ItemRelations).LeftId);
             Assert.Equal(ItemDirection.Receive, Assert.Single(read.ItemNews).Direction);
             Assert.Equal("a.pdf", Assert.Single(read.Attachments).FileName);
-            Assert.Equal(emailId, EmailOps.ReadByMessageId(access, "<j1@example.com>").Email.Id);
-            Assert.Null(EmailOps.ReadByMessageId(access, "<j2@example.com>"));
-            Assert.True(EmailOps.IsMessageIdExists(access, "<j1@example.com>"));
-            Assert.Equal(emailId, EmailOps.GetEmailIdByMessageId(access, "<j1@example.com>"));
+            Assert.Equal(emailId, EmailOps.ReadByMessageId(access, "<first@example.com>").Email.Id);
+            Assert.Null(EmailOps.ReadByMessageId(access, "<second@example.com>"));
+            Assert.True(EmailOps.IsMessageIdExists(access, "<first@example.com>"));
+            Assert.Equal(emailId, EmailOps.GetEmailIdByMessageId(access, "<first@example.com>"));
             Assert.Equal(userId, EmailOps.GetOwnerId(access, emailId));
             Assert.Equal(emailId, EmailOps.ReadEmailByBinaryFileId(access, binaryFileId).Id);
         }
@@ -82,7 +82,7 @@ namespace PELDEBEX.ServerCluster.Email.Tests
         [Fact]
         public void InsertUpdatesTheUsersItemNewOfAnEmailAlreadyStored()
         {
-            var email = new Email { MessageId = "<j1@example.com>", SentOn = Day(1) };
+            var email = new Email { MessageId = "<first@example.com>", SentOn = Day(1) };
             var none = new ItemRelation[0];
             var attachments = new EmailAttachment[0];
             EmailOps.Insert(access, new EmailLong { Email = email, ItemRelations = none, ItemNews = new[] { New(ItemDirection.Receive, true) }, Attachments = attachments });
@@ -105,7 +105,7 @@ namespace PELDEBEX.ServerCluster.Email.Tests
                 {
                     EmailOps.Insert(failing, new EmailLong
                     {
-                        Email = new Email { MessageId = "<j1@example.com>", SentOn = Day(1) },
+                        Email = new Email { MessageId = "<first@example.com>", SentOn = Day(1) },
                         ItemRelations = new[] { Link(EntityType.Contact, contactId, ItemDirection.Receive) },
                         ItemNews = new[] { New(ItemDirection.Receive, true) },
                         Attachments = new[] { attachment, attachment },
@@ -113,7 +113,7 @@ namespace PELDEBEX.ServerCluster.Email.Tests
                 }
             });
 
-            Assert.False(EmailOps.IsMessageIdExists(access, "<j1@example.com>"));
+            Assert.False(EmailOps.IsMessageIdExists(access, "<first@example.com>"));
         }
 
         [Fact]
