@@ -48,22 +48,19 @@ namespace PELDEBEX.ServerCluster.Database
 
         public void ExecuteCommand(string sql, Parameters parameters, int seconds = DefaultCommandTimeoutSeconds)
         {
-            try
-            {
-                connection.Execute(sql, parameters, transaction, seconds);
-            }
-            catch
-            {
-                failed = true;
-                throw;
-            }
+            NotingFailure(() => connection.Execute(sql, parameters, transaction, seconds));
         }
 
         internal IList<T> Select<T>(string sql, Parameters parameters, int seconds)
         {
+            return NotingFailure(() => connection.Query<T>(sql, parameters, transaction, commandTimeout: seconds).ToList());
+        }
+
+        private T NotingFailure<T>(Func<T> command)
+        {
             try
             {
-                return connection.Query<T>(sql, parameters, transaction, commandTimeout: seconds).ToList();
+                return command();
             }
             catch
             {
